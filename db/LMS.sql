@@ -103,7 +103,8 @@ END //
 
 CREATE PROCEDURE spPenaltyShow()
 BEGIN
-    SELECT Book_Name, Price, Penalty_Amount, `Date` FROM Penalty WHERE Sid = @Dis ORDER BY Id;
+    SELECT Book_Name, Price, Penalty_Amount, Detail, `Date` FROM Penalty WHERE Sid = @Dis
+    ORDER BY Id;
 END //
 
 CREATE PROCEDURE spgetsid()

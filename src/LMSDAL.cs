@@ -19,33 +19,34 @@ namespace LMSDAL
         public static int Ulogin(List<SqlParameter> aj, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            // Each SqlParameter can belong to only one command's collection at a time, so a list
-            // passed here cannot also be added to another command.
-            if (aj.Count > 0)
+            using (SqlConnection con = new SqlConnection(strcon))
             {
-                foreach (SqlParameter prs in aj)
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                // Each SqlParameter can belong to only one command's collection at a time, so a list
+                // passed here cannot also be added to another command.
+                if (aj.Count > 0)
                 {
-                    cmd.Parameters.Add(prs);
+                    foreach (SqlParameter prs in aj)
+                    {
+                        cmd.Parameters.Add(prs);
+                    }
                 }
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
+
+                // Convert.ToInt32 throws on DBNull, so the procedure must always return a non-null
+                // first cell.
+                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
+                // All three branches return the same value. The 1 and -1 cases are named here as the
+                // codes callers test for.
+                if (IsUserFound == 1) { return 1; }
+                else if (IsUserFound == -1) { return -1; }
+                else { return (IsUserFound); }
             }
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
-
-            // Convert.ToInt32 throws on DBNull, so the procedure must always return a non-null
-            // first cell.
-            int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-            // All three branches return the same value. The 1 and -1 cases are named here as the
-            // codes callers test for.
-            if (IsUserFound == 1) { return 1; }
-            else if (IsUserFound == -1) { return -1; }
-            else { return (IsUserFound); }
-
         }
 
         /// <summary>
@@ -55,21 +56,23 @@ namespace LMSDAL
         public static int IRecord(SqlParameter pname, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.Add(pname);
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
+            using (SqlConnection con = new SqlConnection(strcon))
+            {
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.Add(pname);
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
 
-            int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-            if (IsUserFound == 1)
-            { return 1; }
-            else
-            { return 0; }
+                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsUserFound == 1)
+                { return 1; }
+                else
+                { return 0; }
+            }
         }
         /// <summary>
         /// Behaves the same way as IRecord: one parameter, with the first cell collapsed to 1 or 0.
@@ -77,21 +80,23 @@ namespace LMSDAL
         public static int IRecord1(SqlParameter pname, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            cmd.Parameters.Add(pname);
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
+            using (SqlConnection con = new SqlConnection(strcon))
+            {
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.Add(pname);
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
 
-            int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-            if (IsUserFound == 1)
-            { return 1; }
-            else
-            { return 0; }
+                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsUserFound == 1)
+                { return 1; }
+                else
+                { return 0; }
+            }
         }
 
         /// <summary>
@@ -100,28 +105,30 @@ namespace LMSDAL
         public static int IRecord2(List<SqlParameter> aj, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            if (aj.Count > 0)
+            using (SqlConnection con = new SqlConnection(strcon))
             {
-                foreach (SqlParameter prs in aj)
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                if (aj.Count > 0)
                 {
-                    cmd.Parameters.Add(prs);
+                    foreach (SqlParameter prs in aj)
+                    {
+                        cmd.Parameters.Add(prs);
 
+                    }
                 }
-            }
 
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
-            int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-            if (IsUserFound == 1)
-            { return 1; }
-            else
-            { return 0; }
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
+                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsUserFound == 1)
+                { return 1; }
+                else
+                { return 0; }
+            }
         }
 
         /// <summary>
@@ -130,28 +137,30 @@ namespace LMSDAL
         public static int IRecord3(List<SqlParameter> aj1, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            if (aj1.Count > 0)
+            using (SqlConnection con = new SqlConnection(strcon))
             {
-                foreach (SqlParameter prs in aj1)
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                if (aj1.Count > 0)
                 {
-                    cmd.Parameters.Add(prs);
+                    foreach (SqlParameter prs in aj1)
+                    {
+                        cmd.Parameters.Add(prs);
 
+                    }
                 }
-            }
 
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
-            int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-            if (IsUserFound == 1)
-            { return 1; }
-            else
-            { return 0; }
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
+                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsUserFound == 1)
+                { return 1; }
+                else
+                { return 0; }
+            }
         }
 
         /// <summary>
@@ -383,8 +392,7 @@ namespace LMSDAL
                     // is rounded by Convert.ToInt32, so 12.5 becomes 12 (banker's rounding).
                     p.Price = Convert.ToInt32(rdr["Price"]);
                     p.Penalty_Amount = Convert.ToInt32(rdr["Penalty_Amount"]);
-                    // Detail is filled from the Book_Name column, the same as Book_Name.
-                    p.Detail = rdr["Book_Name"].ToString();
+                    p.Detail = rdr["Detail"].ToString();
                     p.Date = Convert.ToDateTime(rdr["Date"]);
                     prblst.Add(p);
 
@@ -808,44 +816,47 @@ namespace LMSDAL
         public static void UpdateStuDetail(List<SqlParameter> aj, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            if (aj.Count > 0)
+            using (SqlConnection con = new SqlConnection(strcon))
             {
-                foreach (SqlParameter prs in aj)
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                if (aj.Count > 0)
                 {
-                    cmd.Parameters.Add(prs);
+                    foreach (SqlParameter prs in aj)
+                    {
+                        cmd.Parameters.Add(prs);
 
 
+                    }
                 }
+
+
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
             }
-
-
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
-
         }
 
         public static void ChangePassword(string pass, int id, string query)
         {
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
-            SqlConnection con = new SqlConnection(strcon);
-            con.Open();
-            SqlCommand cmd = new SqlCommand(query, con);
-            cmd.CommandType = CommandType.StoredProcedure;
-            SqlParameter prmName1 = new SqlParameter("@NPass", pass);
-            SqlParameter prmName2 = new SqlParameter("@iD", id);
-            cmd.Parameters.Add(prmName1);
-            cmd.Parameters.Add(prmName2);
+            using (SqlConnection con = new SqlConnection(strcon))
+            {
+                con.Open();
+                SqlCommand cmd = new SqlCommand(query, con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                SqlParameter prmName1 = new SqlParameter("@NPass", pass);
+                SqlParameter prmName2 = new SqlParameter("@iD", id);
+                cmd.Parameters.Add(prmName1);
+                cmd.Parameters.Add(prmName2);
 
-            DataTable dt = new DataTable();
-            SqlDataAdapter da = new SqlDataAdapter();
-            da.SelectCommand = cmd;
-            da.Fill(dt);
+                DataTable dt = new DataTable();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
+            }
         }
 
 

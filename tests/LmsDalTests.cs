@@ -181,6 +181,27 @@ namespace LMSDAL.Tests
             Assert.Equal(book, penalty.Book_Name);
             Assert.Equal(250, penalty.Price);
             Assert.Equal(30, penalty.Penalty_Amount);
+            Assert.Equal("returned late", penalty.Detail);
+        }
+
+        // The pool holds 100 connections: a call that leaves its connection open fails on the 101st.
+        [Fact]
+        public void RepeatedCallsGiveTheirConnectionsBack()
+        {
+            string name = Unique("Student"), pub = Unique("Pub");
+            AddStudent(name, "CS", "pw");
+            int sid = LmsDal.FetchSid("spgetsid", name);
+            for (int i = 0; i < 101; i++)
+            {
+                Assert.Equal(1, Login(name, "pw"));
+                LmsDal.IRecord(new SqlParameter("@Pubname", pub), "spAddPub");
+                LmsDal.IRecord1(new SqlParameter("@Branch_Name", pub), "spAddBranch");
+                AddBook(pub, pub, "CS", 1);
+                AddStudent(name, "CS", "pw");
+                LmsDal.UpdateStuDetail(new List<SqlParameter> { new SqlParameter("@Id", sid), new SqlParameter("@Student_Name", name),
+                    new SqlParameter("@Branch_Name", "CS"), new SqlParameter("@Email", "s@example.com") }, "spUpdateStuDetail");
+                LmsDal.ChangePassword("pw", sid, "spChangePassword");
+            }
         }
 
         [Fact]
