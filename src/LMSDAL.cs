@@ -636,30 +636,27 @@ namespace LMSDAL
                 con.Open();
                 // The record date comes from the local clock of the machine running this code, not
                 // from the database server.
-                DateTime sysdcd = System.DateTime.Now;
+                DateTime sysdate = DateTime.Now;
                 SqlParameter ppn = new SqlParameter("@stuID", siD);
                 SqlParameter ppn1 = new SqlParameter("@bn", bn);
                 SqlParameter ppn2 = new SqlParameter("@pr", pr);
                 SqlParameter ppn3 = new SqlParameter("@pa", pa);
                 SqlParameter ppn4 = new SqlParameter("@pd", pd);
-                SqlParameter ppn5 = new SqlParameter("@cd", sysdcd);
+                SqlParameter ppn5 = new SqlParameter("@cd", sysdate);
                 cmd.Parameters.Add(ppn);
                 cmd.Parameters.Add(ppn1);
                 cmd.Parameters.Add(ppn2);
                 cmd.Parameters.Add(ppn3);
                 cmd.Parameters.Add(ppn4);
                 cmd.Parameters.Add(ppn5);
-                DataTable dieod;
-                dieod = new DataTable();
+                DataTable dt = new DataTable();
 
-                SqlDataAdapter da233;
-                da233 = new SqlDataAdapter();
-                da233.SelectCommand = cmd;
-                da233.Fill(dieod);
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(dt);
                 // The procedure must select at least one row, or indexing throws after the insert
                 // may already have happened.
-                int ired = Convert.ToInt32(dieod.Rows[0][0]);
-                return ired;
+                return Convert.ToInt32(dt.Rows[0][0]);
 
 
             }
