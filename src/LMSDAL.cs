@@ -694,10 +694,10 @@ namespace LMSDAL
                 // With nothing available, no rental is written and the stock is left untouched.
                 if (aq > 0)
                 {
-                    DateTime sysdate = System.DateTime.Now;
+                    DateTime sysdate = DateTime.Now;
                     // The due date is the issue time plus the loan length. For example, issued on
                     // the 1st with 14 days, it falls due on the 15th at the same clock time.
-                    DateTime sysdate11 = sysdate.AddDays(days);
+                    DateTime duedate = sysdate.AddDays(days);
 
                     SqlCommand cmd1 = new SqlCommand("spgetsid", con);
                     cmd1.CommandType = CommandType.StoredProcedure;
@@ -717,17 +717,17 @@ namespace LMSDAL
                     SqlParameter ppn2 = new SqlParameter("@BName1", boname);
                     SqlParameter ppn4 = new SqlParameter("@Days", days);
                     SqlParameter ppn5 = new SqlParameter("@ISD", sysdate);
-                    SqlParameter ppn6 = new SqlParameter("@RTD", sysdate11);
-                    SqlCommand cmd1t = new SqlCommand("sprentdater", con);
-                    cmd1t.CommandType = CommandType.StoredProcedure;
-                    cmd1t.Parameters.Add(ppn3);
-                    cmd1t.Parameters.Add(ppn2);
-                    cmd1t.Parameters.Add(ppn4);
-                    cmd1t.Parameters.Add(ppn5);
-                    cmd1t.Parameters.Add(ppn6);
+                    SqlParameter ppn6 = new SqlParameter("@RTD", duedate);
+                    SqlCommand cmd2 = new SqlCommand("sprentdater", con);
+                    cmd2.CommandType = CommandType.StoredProcedure;
+                    cmd2.Parameters.Add(ppn3);
+                    cmd2.Parameters.Add(ppn2);
+                    cmd2.Parameters.Add(ppn4);
+                    cmd2.Parameters.Add(ppn5);
+                    cmd2.Parameters.Add(ppn6);
                     // The rental row is written before the counts are changed. If the count update
                     // fails, the rental stays recorded while the counts stay as before.
-                    cmd1t.ExecuteNonQuery();
+                    cmd2.ExecuteNonQuery();
 
 
                     // The available count is derived from the total rather than decremented. For
@@ -736,21 +736,19 @@ namespace LMSDAL
                     aq = totalquantity - rq;
                     // This procedure is run through Fill, so any rows it selects are read and then
                     // discarded.
-                    SqlCommand cmdlo1 = new SqlCommand("spudq", con);
-                    SqlParameter ppn11 = new SqlParameter("@rq", rq);
-                    SqlParameter ppn21 = new SqlParameter("@aq", aq);
-                    SqlParameter ppn31 = new SqlParameter("@bName", boname);
-                    cmdlo1.CommandType = CommandType.StoredProcedure;
-                    cmdlo1.Parameters.Add(ppn11);
-                    cmdlo1.Parameters.Add(ppn21);
-                    cmdlo1.Parameters.Add(ppn31);
-                    DataTable dtloi;
-                    dtloi = new DataTable();
+                    SqlCommand cmd3 = new SqlCommand("spudq", con);
+                    SqlParameter ppn7 = new SqlParameter("@rq", rq);
+                    SqlParameter ppn8 = new SqlParameter("@aq", aq);
+                    SqlParameter ppn9 = new SqlParameter("@bName", boname);
+                    cmd3.CommandType = CommandType.StoredProcedure;
+                    cmd3.Parameters.Add(ppn7);
+                    cmd3.Parameters.Add(ppn8);
+                    cmd3.Parameters.Add(ppn9);
+                    DataTable dt2 = new DataTable();
 
-                    SqlDataAdapter daloi;
-                    daloi = new SqlDataAdapter();
-                    daloi.SelectCommand = cmdlo1;
-                    daloi.Fill(dtloi);
+                    SqlDataAdapter da2 = new SqlDataAdapter();
+                    da2.SelectCommand = cmd3;
+                    da2.Fill(dt2);
 
 
 
