@@ -372,12 +372,12 @@ namespace LMSDAL
             string strcon = ConfigurationManager.ConnectionStrings["LMSCS"].ConnectionString;
             // The id is converted before the connection is created, so bad input fails without
             // touching the database.
-            int i3 = Convert.ToInt32(sid);
+            int nsid = Convert.ToInt32(sid);
             using (SqlConnection con = new SqlConnection(strcon))
             {
 
                 SqlCommand cmd = new SqlCommand("spPenaltyShow", con);
-                SqlParameter PARAM2 = new SqlParameter("@Dis", i3);
+                SqlParameter PARAM2 = new SqlParameter("@Dis", nsid);
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.Add(PARAM2);
                 con.Open();
@@ -565,12 +565,12 @@ namespace LMSDAL
                 cmd.Parameters.Add(PARAM2);
 
                 con.Open();
-                DataSet ds111 = new DataSet();
-                SqlDataAdapter da111 = new SqlDataAdapter();
-                da111.SelectCommand = cmd;
-                da111.Fill(ds111);
+                DataSet ds = new DataSet();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(ds);
                 con.Close();
-                return ds111;
+                return ds;
             }
 
         }
@@ -772,12 +772,12 @@ namespace LMSDAL
                 cmd.Parameters.Add(StudentId);
 
                 con.Open();
-                DataSet dsS12 = new DataSet();
-                SqlDataAdapter da12 = new SqlDataAdapter();
-                da12.SelectCommand = cmd;
-                da12.Fill(dsS12);
+                DataSet ds = new DataSet();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(ds);
                 con.Close();
-                return dsS12;
+                return ds;
             }
 
         }
@@ -788,18 +788,18 @@ namespace LMSDAL
             using (SqlConnection con = new SqlConnection(strcon))
             {
                 SqlCommand cmd = new SqlCommand(query, con);
-                SqlParameter StudentId = new SqlParameter("@snme", snme);
+                SqlParameter StudentName = new SqlParameter("@snme", snme);
                 cmd.CommandType = CommandType.StoredProcedure;
 
-                cmd.Parameters.Add(StudentId);
+                cmd.Parameters.Add(StudentName);
 
                 con.Open();
-                DataSet dsS12 = new DataSet();
-                SqlDataAdapter da12 = new SqlDataAdapter();
-                da12.SelectCommand = cmd;
-                da12.Fill(dsS12);
+                DataSet ds = new DataSet();
+                SqlDataAdapter da = new SqlDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(ds);
                 con.Close();
-                return dsS12;
+                return ds;
             }
 
         }
