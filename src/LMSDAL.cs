@@ -45,7 +45,7 @@ namespace LMSDAL
                 // codes callers test for.
                 if (IsUserFound == 1) { return 1; }
                 else if (IsUserFound == -1) { return -1; }
-                else { return (IsUserFound); }
+                else { return IsUserFound; }
             }
         }
 
@@ -67,8 +67,8 @@ namespace LMSDAL
                 da.SelectCommand = cmd;
                 da.Fill(dt);
 
-                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-                if (IsUserFound == 1)
+                int IsRecordAdded = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsRecordAdded == 1)
                 { return 1; }
                 else
                 { return 0; }
@@ -91,8 +91,8 @@ namespace LMSDAL
                 da.SelectCommand = cmd;
                 da.Fill(dt);
 
-                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-                if (IsUserFound == 1)
+                int IsRecordAdded = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsRecordAdded == 1)
                 { return 1; }
                 else
                 { return 0; }
@@ -123,8 +123,8 @@ namespace LMSDAL
                 SqlDataAdapter da = new SqlDataAdapter();
                 da.SelectCommand = cmd;
                 da.Fill(dt);
-                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-                if (IsUserFound == 1)
+                int IsRecordAdded = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsRecordAdded == 1)
                 { return 1; }
                 else
                 { return 0; }
@@ -155,8 +155,8 @@ namespace LMSDAL
                 SqlDataAdapter da = new SqlDataAdapter();
                 da.SelectCommand = cmd;
                 da.Fill(dt);
-                int IsUserFound = Convert.ToInt32(dt.Rows[0][0]);
-                if (IsUserFound == 1)
+                int IsRecordAdded = Convert.ToInt32(dt.Rows[0][0]);
+                if (IsRecordAdded == 1)
                 { return 1; }
                 else
                 { return 0; }
@@ -595,8 +595,7 @@ namespace LMSDAL
                 SqlDataAdapter da = new SqlDataAdapter();
                 da.SelectCommand = cmd;
                 da.Fill(dt);
-                int nsid = Convert.ToInt32(dt.Rows[0][0]);
-                return nsid;
+                return Convert.ToInt32(dt.Rows[0][0]);
             }
         }
 
